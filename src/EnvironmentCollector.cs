@@ -23,14 +23,15 @@ namespace fenmeDex
             // Two columns, matching the two InsertSTR calls made for each row.
             helper.InsertCols(2);
 
-            ManagementObjectSearcher query = new ManagementObjectSearcher(
+            using ManagementObjectSearcher query = new ManagementObjectSearcher(
                 "Select * from Win32_Environment Where SystemVariable=true");
+            using ManagementObjectCollection results = query.Get();
             string variableName;
             string variableValue;
             object val;
 
             //retrieve system-wide environment variables and write them as rows
-            foreach (ManagementObject envVar in query.Get())
+            foreach (ManagementObject envVar in results)
             {
                 val = envVar.Properties["Name"].Value;
                 // A null property becomes an empty string, so the row is still written. A variable
@@ -68,21 +69,29 @@ namespace fenmeDex
             string qr = "Select UserName, Name, VariableValue from Win32_Environment Where SystemVariable=false and not UserName like \"NT AUTHORITY%\"";
             OperatingSystem osInfo = System.Environment.OSVersion;
             // Windows 2000 reports version 5.0 and takes the query without the UserName filter, so
-            // variables of NT AUTHORITY accounts appear in the table only there.
+            // variables of NT AUTHORITY accounts can appear in the table only there.
             if (osInfo.Version.Major == 5 && osInfo.Version.Minor == 0) //Only for Win2k
             {
                 qr = "Select UserName, Name, VariableValue from Win32_Environment Where SystemVariable=false";
             }
-            ManagementObjectSearcher query = new ManagementObjectSearcher(qr);
+            using ManagementObjectSearcher query = new ManagementObjectSearcher(qr);
+            using ManagementObjectCollection results = query.Get();
 
 
             //retrieve user-specific environment variables and write them as rows
             string variableName;
             string variableValue;
             object val;
+            // Other loaded profiles answer the query too; only the current user's rows are kept.
+            string currentUser = System.Environment.UserDomainName + "\\" + System.Environment.UserName;
 
-            foreach (ManagementObject envVar in query.Get())
+            foreach (ManagementObject envVar in results)
             {
+                if (!currentUser.Equals(envVar.Properties["UserName"].Value as string, StringComparison.OrdinalIgnoreCase))
+                {
+                    continue;
+                }
+
                 val = envVar.Properties["Name"].Value;
                 variableName = val == null ? "" : val.ToString();
 

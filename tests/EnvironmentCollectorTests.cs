@@ -16,7 +16,8 @@ namespace fenmeDex.Tests
                 "Name\tSystemVariable\tUserName\tVariableValue\n" +
                 "SysVar\tTrue\t<SYSTEM>\tsys value\n" +
                 "ServiceVar\tFalse\tNT AUTHORITY\\SYSTEM\tservice value\n" +
-                "UserVar\tFalse\tHOST\\alice\ta & b < c\n");
+                "UserVar\tFalse\t" + Environment.UserDomainName + "\\" + Environment.UserName + "\ta & b < c\n" +
+                "OtherUserVar\tFalse\tOTHERHOST\\otheruser\tother value\n");
             Environment.SetEnvironmentVariable("WMI_REPOSITORY", dir);
             Environment.SetEnvironmentVariable("FENMEDEX_TEST_VAR", "process value");
             string path = Path.Combine(dir, "environment.xml");

@@ -8,7 +8,7 @@ using System.Text.RegularExpressions;
 
 namespace System.Management
 {
-    public class ManagementObjectSearcher
+    public class ManagementObjectSearcher : IDisposable
     {
         private readonly string query;
 
@@ -20,7 +20,7 @@ namespace System.Management
         /// <summary>
         /// Reads the class named after FROM and keeps the instances that meet the WHERE clause.
         /// </summary>
-        public List<ManagementObject> Get()
+        public ManagementObjectCollection Get()
         {
             Match m = Regex.Match(query, @"\bfrom\s+(\w+)(?:\s+where\s+(.*))?$", RegexOptions.IgnoreCase);
             string folder = Environment.GetEnvironmentVariable("WMI_REPOSITORY")
@@ -30,7 +30,7 @@ namespace System.Management
             string[] conditions = m.Groups[2].Success
                 ? Regex.Split(m.Groups[2].Value, @"\s+and\s+", RegexOptions.IgnoreCase) : new string[0];
 
-            List<ManagementObject> result = new List<ManagementObject>();
+            ManagementObjectCollection result = new ManagementObjectCollection();
             for (int i = 1; i < lines.Length; i++)
             {
                 ManagementObject o = new ManagementObject();
@@ -60,6 +60,20 @@ namespace System.Management
                 : Regex.IsMatch(actual, "^" + Regex.Escape(wanted).Replace("%", ".*") + "$",
                     RegexOptions.IgnoreCase | RegexOptions.Singleline);
             return met != m.Groups[1].Success;
+        }
+
+        /// <summary>
+        /// The stand-in holds nothing open.
+        /// </summary>
+        public void Dispose()
+        {
+        }
+    }
+
+    public class ManagementObjectCollection : List<ManagementObject>, IDisposable
+    {
+        public void Dispose()
+        {
         }
     }
 
